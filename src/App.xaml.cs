@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace BraviLor
+{
+    public partial class App : Application
+    {
+    }
+}
