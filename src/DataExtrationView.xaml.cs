@@ -99,8 +99,8 @@ namespace BraviLor
         private DataTable comDocumentClassess = null;
         private DispatcherTimer _nodeChangedTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         /// <summary>
-        /// Enabled at construction, but nothing shown attaches a Tick handler, and nothing shown
-        /// clears the finished flag.
+        /// Started when a search has finished; its Tick clears the finished flag once the key that
+        /// closed the message box has passed.
         /// </summary>
         private DispatcherTimer _finishedTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(100), IsEnabled = true };
 
@@ -121,7 +121,14 @@ namespace BraviLor
             excludeFiles.Visibility = Visibility.Collapsed;
             chkExcludeDocument.IsChecked = false;
             _vm.ExcludeDocument = false;
+            _finishedTimer.Tick += _finishedTimer_Tick;
             ElementMasterDb.Focus();
+        }
+
+        private void _finishedTimer_Tick(object sender, EventArgs e)
+        {
+            _finishedTimer.Stop();
+            finished = false;
         }
         /// <summary>
         /// Needs both user name and password, because the connection always uses SQL
@@ -221,8 +228,8 @@ namespace BraviLor
             }
 
             _findButton.Focusable = true;
-            // The handler is added on every call and never removed. Each reload attaches another
-            // FolderFindClick to the same button.
+            // Removed before it is added, so a reload leaves one FolderFindClick on the button.
+            _findButton.Click -= FolderFindClick;
             _findButton.Click += FolderFindClick;
             _findComboBoxEdit = LayoutTreeHelper.GetVisualChildren(treeList).OfType<ComboBoxEdit>().FirstOrDefault(p => p.Name == "editor");
             if (_findComboBoxEdit == null) return;
@@ -232,12 +239,13 @@ namespace BraviLor
             // Enter is handled in PreviewKeyUp below, so the editor must not take the return key
             // as text.
             _findComboBoxEdit.AcceptsReturn = false;
+            _findComboBoxEdit.PreviewKeyUp -= FindComboBoxEditOnPreviewKeyUp;
             _findComboBoxEdit.PreviewKeyUp += FindComboBoxEditOnPreviewKeyUp;
         }
 
         /// <summary>
-        /// Once a search has wrapped round and finished, further keys are swallowed. The finished
-        /// flag is only ever set to true in the shown code.
+        /// Once a search has wrapped round and finished, further keys are swallowed until
+        /// _finishedTimer clears the finished flag.
         /// </summary>
         void FindComboBoxEditOnPreviewKeyUp(object sender, KeyEventArgs keyEventArgs)
         {
@@ -276,7 +284,7 @@ namespace BraviLor
                 if (FocusedNode != null)
                 {
                    
-                    if (fsNew.IsFullyLoaded)
+                    if (fsNew.AreChildFoldersLoaded)
                     {
                         TreeListView.FocusedNode.IsExpanded = DoExpand(TreeListView.FocusedNode, FocusedNode);
                     }
@@ -287,7 +295,7 @@ namespace BraviLor
                 }
                 else
                 {
-                    if (fsNew.IsFullyLoaded)
+                    if (fsNew.AreChildFoldersLoaded)
                     {
                         TreeListView.FocusedNode.IsExpanded = true;
                     }
@@ -694,7 +702,7 @@ namespace BraviLor
             if (item == null) return;
             // Set before loading begins, so a second expand or focus change does not load the same
             // node twice.
-            item.IsFullyLoaded = true;
+            item.AreChildFoldersLoaded = true;
             try
             {
                 if (item.Id > 0)
@@ -1140,9 +1148,9 @@ namespace BraviLor
                                         System.IO.FileInfo File = new System.IO.FileInfo(f_path);
                                         System.IO.Directory.CreateDirectory(File.DirectoryName);
                                         File = null;
-                                        // The page is encoded as ASCII, so any non-ASCII
-                                        // characters in names or notes become '?' in the file.
-                                        byte[] struModel = System.Text.Encoding.ASCII.GetBytes(htmlstring);
+                                        // The page is encoded as UTF-8, which its template
+                                        // declares, so names and notes keep every character.
+                                        byte[] struModel = System.Text.Encoding.UTF8.GetBytes(htmlstring);
                                         System.IO.File.WriteAllBytes(f_path, struModel);
 
 
@@ -1389,9 +1397,9 @@ namespace BraviLor
             dv.RowFilter = "Name = 'TASK KIND'";
             taskHtml = taskHtml.Replace("@Tag-TaskKind@", dv.ToTable().Rows[0]["StringValue"].ToString());
             taskHtml = taskHtml.Replace("@Tag-TaskHistory@", "<a href='#ViewHistory' style='float:right;font-size:15px; color:white'>View History</a>");
-            dv.RowFilter = "Name = 'TASK KIND'";
-            // The red highlight depends on the TASK KIND value being "High". That same value is
-            // written into the priority marker.
+            dv.RowFilter = "Name = 'TASK PRIORITY'";
+            // The red highlight depends on the TASK PRIORITY value being "High". That same value
+            // is written into the priority marker.
             if (dv.ToTable().Rows[0]["StringValue"].ToString() == "High")
             {
                 taskHtml = taskHtml.Replace("@TAG-TaskColor@", "color:red;font-weight:bold");
@@ -1536,18 +1544,18 @@ namespace BraviLor
         }
 
         /// <summary>
-        /// Builds a backslash path of ActualName values from the root down to this node. The
+        /// Builds a backslash path of Name values from the root down to this node. The
         /// quick-find wrap-around check compares against it.
         /// </summary>
         string GetNamePath(TreeListNode treeListNode)
         {
             var f = treeListNode.Content as MyFileSystemItem;
-            string namepath = f.ActualName;
+            string namepath = f.Name;
             while (treeListNode.ParentNode != null)
             {
                 treeListNode = treeListNode.ParentNode;
                 f = treeListNode.Content as MyFileSystemItem;
-                namepath = f.ActualName + "\\" + namepath;
+                namepath = f.Name + "\\" + namepath;
             }
             return namepath;
         }
@@ -1684,10 +1692,9 @@ namespace BraviLor
                         {
                             rootId = 1;
                             comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, (int)_vm.ConsolidatedObjectState, doFullMatch, "", "");
-                            // Column names differ in letter case here ("Idpaths", "IdPath",
-                            // "Idpath"). DataRow lookup by name ignores case only when no other
-                            // column differs just by case, and "Idpaths" is a different name
-                            // altogether.
+                            // Column names differ in letter case here ("IdPath", "Idpath").
+                            // DataRow lookup by name ignores case when no other column differs
+                            // just by case, so both find IdPath.
                             DataView res = comFolders?.DefaultView;
                             if (comFolders != null)
                             {
@@ -1703,7 +1710,7 @@ namespace BraviLor
                                 }
                                 else
                                 {
-                                    PopulateQuickFindHierarcy(current, comFolders, res.ToTable().Rows[0]["Idpaths"].ToString());
+                                    PopulateQuickFindHierarcy(current, comFolders, res.ToTable().Rows[0]["IdPath"].ToString());
                                 }
                             }
                             else
