@@ -97,6 +97,11 @@ namespace BraviLor
         /// table must have a primary key set.
         /// </summary>
         private DataTable comDocumentClassess = null;
+        /// <summary>
+        /// Documents that the current extraction could not write, each with its error. The
+        /// completion message lists them.
+        /// </summary>
+        private List<string> _failedDocuments = new List<string>();
         private DispatcherTimer _nodeChangedTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         /// <summary>
         /// Started when a search has finished; its Tick clears the finished flag once the key that
@@ -157,10 +162,12 @@ namespace BraviLor
         }
         /// <summary>
         /// Returns the view to its state before connecting. Resetting the selected index can fire
-        /// Databasename_SelectedIndexChanged, which reloads the tree.
+        /// Databasename_SelectedIndexChanged, which reloads the tree, so it is reset first and the
+        /// tree and Extract button are hidden after it.
         /// </summary>
         private void ElementCancelButton_Click(object sender, RoutedEventArgs e)
         {
+            Databasename.SelectedIndex = 0;
             cmbDatabseLayout.Visibility = Visibility.Collapsed;
             ElementValidateDbButton.IsEnabled = true;
             cancelBtn.Visibility = Visibility.Collapsed;
@@ -171,7 +178,7 @@ namespace BraviLor
             excludeFiles.Visibility = Visibility.Collapsed;
             chkExcludeDocument.IsChecked = false;
             _vm.ExcludeDocument = false;
-            Databasename.SelectedIndex = 0;
+            ElementExtractButton.Visibility = Visibility.Collapsed;
             TreeListView.Nodes.Clear();
             TreeListView.DataContext = null;
             treeList.DataContext = null;
@@ -484,7 +491,10 @@ namespace BraviLor
                     // Loaded before the dialog so generateDocuments can look up each document's
                     // class. It must not be null once export begins.
                     comDocumentClassess =_vm.GetComDocumentClasses();
+                    _failedDocuments.Clear();
                     var result = dialog.ShowDialog();
+                    // A cancelled dialog leaves the ticked folders as they were.
+                    if (result != System.Windows.Forms.DialogResult.OK) return;
                
                     var selectedNodeList = _selectedWindowsExplorerNodes.ToList();
 
@@ -493,8 +503,6 @@ namespace BraviLor
                         var selectedFolder = selectedNode.Content as MyFileSystemItem;
                         var dt = _vm.GetChildDirectories(selectedFolder.Id);
                         var lstFolders = dt.AsEnumerable().ToList();
-                        // If the dialog is cancelled, the loop still unticks and clears every
-                        // selected node without writing anything.
                         if (result == System.Windows.Forms.DialogResult.OK)
                         {
                             string folderPath = "";
@@ -538,7 +546,9 @@ namespace BraviLor
 
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {
-                        var srt = MessageBox.Show("Extraction completed successfully", "Data extration", MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
+                        var srt = _failedDocuments.Any()
+                            ? MessageBox.Show("Extraction completed with errors:\n" + string.Join("\n", _failedDocuments), "Data extration", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK)
+                            : MessageBox.Show("Extraction completed successfully", "Data extration", MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
                         if (srt == MessageBoxResult.OK) {
 
                             // Opens the chosen folder in Explorer only when the user confirms the
@@ -663,9 +673,9 @@ namespace BraviLor
 
                 node_RootFolder.IsExpandButtonVisible = DefaultBoolean.True;
                 // Expanding the root here fires NodeExpanding. Tag is false at that moment, so its
-                // first level of children loads straight away.
-                node_RootFolder.IsExpanded = true;
+                // first level of children loads straight away and NodeExpanding marks it loaded.
                 node_RootFolder.Tag = false;
+                node_RootFolder.IsExpanded = true;
                 TreeListView.FocusedNode = node_RootFolder;
             }
             else
@@ -1054,7 +1064,7 @@ namespace BraviLor
         /// <summary>
         /// Writes each document row into fldrPath: normal files from their stored version bytes,
         /// and tasks as HTML pages. Returns at once when Exclude documents is ticked. Errors on one
-        /// document are swallowed and the rest continue.
+        /// document are kept in _failedDocuments and the rest continue.
         /// </summary>
         private async Task<bool> generateDocuments(DataTable dtcomDocuments, string fldrPath, string folderIdPath)
         {
@@ -1095,7 +1105,8 @@ namespace BraviLor
                                     var fpath = Path.Combine(f_path, GetCleanFileName(fileName));
                                     // On a name clash, one character is dropped from the end of
                                     // the name stem per try. Once the name is 5 characters or
-                                    // fewer, the document id plus extension is used. Example:
+                                    // fewer, the document id plus extension is used, and kept even
+                                    // where an earlier extraction left that file. Example:
                                     // "Report.pdf" already present leads to trying "Repor.pdf".
                                     if (File.Exists(fpath))
                                     {
@@ -1108,7 +1119,7 @@ namespace BraviLor
                                                 fileName = Convert.ToString(node.ItemArray[0]) + extension;
                                             }
                                             fpath = Path.Combine(f_path, GetCleanFileName(fileName));
-                                        } while (File.Exists(fpath));
+                                        } while (File.Exists(fpath) && fileName != Convert.ToString(node.ItemArray[0]) + extension);
                                     }
 
                                     long datacomdocumentclassid = Convert.ToInt64(node.ItemArray[4]);
@@ -1267,16 +1278,16 @@ namespace BraviLor
                                                     }
                                                 }
                                             }
-                                            catch
+                                            catch (Exception ex)
                                             {
-
+                                                _failedDocuments.Add(Convert.ToString(node.ItemArray[2]) + ": " + ex.Message);
                                             }
                                         }
                                     }
                                 }
-                                catch
+                                catch (Exception ex)
                                 {
-
+                                    _failedDocuments.Add(Convert.ToString(node.ItemArray[2]) + ": " + ex.Message);
                                 }
                             }
                             Thread.Sleep(100);
@@ -1764,8 +1775,12 @@ namespace BraviLor
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                // Shown as the finished message is, so the key that closes it does not search again.
+                finished = true;
+                MessageBox.Show(ex.Message, "Error");
+                _finishedTimer.Start();
             }
         }
 
