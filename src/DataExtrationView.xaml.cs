@@ -534,7 +534,7 @@ namespace BraviLor
                         // Finds the node by folder id among the nodes taken at the start.
                         // Unticking it fires the check-state handler, which also removes it from
                         // the live list.
-                        var folderId = (selectedNode.Content as MyFileSystemItem).Id;
+                        var folderId = selectedFolder.Id;
                         var uploadedNode = selectedNodeList.Find(p => (p.Content as MyFileSystemItem).Id.Equals(folderId));
                         if (uploadedNode != null)
                         {
@@ -721,7 +721,7 @@ namespace BraviLor
                     var dt = _vm.GetDirectories(item.Id);
                     DataTable dtChildFolder = dt;
                     var root = dt.AsEnumerable().ToList();
-                    var sublists = SplitToSublists(root.ToList());
+                    var sublists = SplitToSublists(root);
                     if (root.Count() > 0)
                     {
                         // A node first shown with no expand button gets one here, and is opened
@@ -753,11 +753,11 @@ namespace BraviLor
                                     // collapsed.
                                     if (!Convert.ToBoolean(node.ItemArray[10]))
                                     {
-                                        image = new BitmapImage((new Uri("/BraviLor;component/Images/organiseit/" + node.ItemArray[9]?.ToString(), UriKind.Relative)));
+                                        image = new BitmapImage(new Uri("/BraviLor;component/Images/organiseit/" + node.ItemArray[9]?.ToString(), UriKind.Relative));
                                     }
                                     else
                                     {
-                                        image = new BitmapImage((new Uri("/BraviLor;component/Images/organiseit/close-" + node.ItemArray[9]?.ToString(), UriKind.Relative)));
+                                        image = new BitmapImage(new Uri("/BraviLor;component/Images/organiseit/close-" + node.ItemArray[9]?.ToString(), UriKind.Relative));
                                     }
                                     // Reads folder rows by column position: 0 id, 1 parent id, 2
                                     // name, 4 kind, 5 icon id, 8 object state, 9 image file. The
@@ -815,7 +815,7 @@ namespace BraviLor
             {
                 return true;
             }
-            var item = treeListNode?.Content as MyFileSystemItem;
+            var item = treeListNode.Content as MyFileSystemItem;
             if (item == null) return true;
             if (item.Id > 0)
             {
@@ -1077,7 +1077,7 @@ namespace BraviLor
             if (dtcomDocuments != null && dtcomDocuments.Rows.Count > 0)
             {
                 var root = dtcomDocuments.AsEnumerable().ToList();
-                var sublists = SplitToSublists(root.ToList());
+                var sublists = SplitToSublists(root);
                 if (root.Count() > 0)
                 {
                     foreach (var lst in sublists)
@@ -1093,11 +1093,11 @@ namespace BraviLor
                                 }
                                 try
                                 {
-                                    // Copied for each row because f_path and f_idpath are changed
+                                    // Set for each row because f_path and f_idpath are changed
                                     // below for task folders and shortening, and each document
                                     // must start again from the folder.
-                                    var f_path = string.Copy(fldrPath);
-                                    var f_idpath = string.Copy(folderIdPath).ToString();
+                                    var f_path = fldrPath;
+                                    var f_idpath = folderIdPath;
                                     string extension = Path.GetExtension(Convert.ToString(node.ItemArray[2]));
                                     // Names longer than 247 characters are cut to 244 and the
                                     // extension is added again, which keeps the type of the file.
@@ -1313,16 +1313,16 @@ namespace BraviLor
             {
                 foreach (DataRow comDocument in comDocuments.Rows)
                 {
-                    string extension = Path.GetExtension(Convert.ToString(((DataRow)comDocument).ItemArray[2]));
+                    string extension = Path.GetExtension(Convert.ToString(comDocument.ItemArray[2]));
                   
-                    string fileName = (Convert.ToString(((DataRow)comDocument).ItemArray[2]).Length > 248) ? (Convert.ToString(((DataRow)comDocument).ItemArray[2]).Substring(0, 245) + extension) : Convert.ToString(((DataRow)comDocument).ItemArray[2]);
+                    string fileName = (Convert.ToString(comDocument.ItemArray[2]).Length > 248) ? (Convert.ToString(comDocument.ItemArray[2]).Substring(0, 245) + extension) : Convert.ToString(comDocument.ItemArray[2]);
                     var path = System.IO.Path.Combine(fldrPath, GetCleanFileName(fileName));
                     if (path.Length > 248)
                     {
-                        fileName = Convert.ToInt32(((DataRow)comDocument).ItemArray[0]) + extension;
+                        fileName = Convert.ToInt32(comDocument.ItemArray[0]) + extension;
                         path = System.IO.Path.Combine(fldrPath, GetCleanFileName(fileName));
                     }
-                    DataTable dtDocumentversion = _vm.GetComdocumentVersion(Convert.ToInt32(((DataRow)comDocument).ItemArray[0]), Convert.ToInt32(((DataRow)comDocument).ItemArray[3]));
+                    DataTable dtDocumentversion = _vm.GetComdocumentVersion(Convert.ToInt32(comDocument.ItemArray[0]), Convert.ToInt32(comDocument.ItemArray[3]));
                     if (dtDocumentversion != null && dtDocumentversion.Rows.Count > 0)
                     {
                         foreach (DataRow dr in dtDocumentversion.Rows)
@@ -1332,7 +1332,7 @@ namespace BraviLor
                                 byte[] struModel = (byte[])dr.ItemArray[0];
                                 System.IO.File.WriteAllBytes(path, struModel);
 
-                                DataTable docdates = _vm.GetDocumentCreationAndModificationDate(Convert.ToInt32(((DataRow)comDocument).ItemArray[0]));
+                                DataTable docdates = _vm.GetDocumentCreationAndModificationDate(Convert.ToInt32(comDocument.ItemArray[0]));
                                 if (docdates != null && docdates.Rows.Count > 0)
                                 {
                                     for (int i = 0; i < docdates.Rows.Count; i++)
@@ -1589,7 +1589,7 @@ namespace BraviLor
             if (comFolder.Rows.Count == 0)
                 return;
 
-            List<string> uiObjectuis = IdPath.Substring(0, IdPath.Length - 1).Split('\\').Select(n => n).ToList();
+            List<string> uiObjectuis = IdPath.Substring(0, IdPath.Length - 1).Split('\\').ToList();
             List<long> ids = uiObjectuis.Select(long.Parse).ToList();
             TreeListNode tmp = null;
             foreach (var id in ids)
@@ -1609,11 +1609,11 @@ namespace BraviLor
                     ImageSource image;
                     if (!Convert.ToBoolean(res.ToTable().Rows[0]["IsDualState"]))
                     {
-                        image = new BitmapImage((new Uri("/BraviLor;component/Images/organiseit/" + res.ToTable().Rows[0]["ComIconName"].ToString().ToString().Trim(), UriKind.Relative)));
+                        image = new BitmapImage(new Uri("/BraviLor;component/Images/organiseit/" + res.ToTable().Rows[0]["ComIconName"].ToString().Trim(), UriKind.Relative));
                     }
                     else
                     {
-                        image = new BitmapImage((new Uri("/BraviLor;component/Images/organiseit/close-" + res.ToTable().Rows[0]["ComIconName"].ToString().ToString().Trim(), UriKind.Relative)));
+                        image = new BitmapImage(new Uri("/BraviLor;component/Images/organiseit/close-" + res.ToTable().Rows[0]["ComIconName"].ToString().Trim(), UriKind.Relative));
                     }
                     
                     TreeListNode node = new TreeListNode
@@ -1693,7 +1693,7 @@ namespace BraviLor
                     _startNamePath = focWhat;
                     _loopStarted = false;
                 }
-                var comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, (int)_vm.ConsolidatedObjectState, doFullMatch, "", "");
+                var comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, _vm.ConsolidatedObjectState, doFullMatch, "", "");
                 if (comFolders == null)
                 {
                     if (_startNamePath != "organiseit" && !_loopStarted)
@@ -1702,7 +1702,7 @@ namespace BraviLor
                         if (_startNamePath != "organiseit")
                         {
                             rootId = 1;
-                            comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, (int)_vm.ConsolidatedObjectState, doFullMatch, "", "");
+                            comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, _vm.ConsolidatedObjectState, doFullMatch, "", "");
                             // Column names differ in letter case here ("IdPath", "Idpath").
                             // DataRow lookup by name ignores case when no other column differs
                             // just by case, so both find IdPath.
