@@ -148,8 +148,6 @@ namespace BraviLor
                     MessageBox.Show("Database username and password is required", "Error");
                     return;
                 }
-                string userName = _vm.UserName;
-                string password = _vm.Password;
              
                 GetDatabaseList();
 
@@ -207,10 +205,9 @@ namespace BraviLor
                 TreeList_Loaded(sender, e);
 
             }
-            catch(Exception Ex)
+            catch(Exception ex)
             {
-                var msg = Ex.Message;
-                MessageBox.Show(msg, "Error");
+                MessageBox.Show(ex.Message, "Error");
 
             }
         }
@@ -281,7 +278,6 @@ namespace BraviLor
         {
             
             if (e.NewItem == null) return;
-            var fsOld = e.OldItem as MyFileSystemItem;
             var fsNew = e.NewItem as MyFileSystemItem;
             if (fsNew == null) return;
             // Focus changes that come from a collapse carry FocusedNode. In that case the new node
@@ -353,7 +349,6 @@ namespace BraviLor
         {
             TreeListNode node = e.Node;
             var data = node.Content as MyFileSystemItem;
-            DataItem selectedCompany = Databasename.SelectedItem as DataItem;
             DataTable dtfolder = _vm.getFolderIcon(data.ComIconId);
             if (node.Tag == null || (bool)node.Tag == false)
             {
@@ -502,7 +497,6 @@ namespace BraviLor
                     {
                         var selectedFolder = selectedNode.Content as MyFileSystemItem;
                         var dt = _vm.GetChildDirectories(selectedFolder.Id);
-                        var lstFolders = dt.AsEnumerable().ToList();
                         if (result == System.Windows.Forms.DialogResult.OK)
                         {
                             string folderPath = "";
@@ -528,8 +522,8 @@ namespace BraviLor
                             // Documents are written before subfolders are created. The rename step
                             // in CreateChildFolders can then move this directory along with its
                             // files.
-                            var flg = await generateDocuments(comDocuments, folderPath, folderIdPath);
-                            var flgs = await CreateChildFolders(selectedFolder,folderPath, folderIdPath);
+                            await generateDocuments(comDocuments, folderPath, folderIdPath);
+                            await CreateChildFolders(selectedFolder,folderPath, folderIdPath);
                         }
                         // Finds the node by folder id among the nodes taken at the start.
                         // Unticking it fires the check-state handler, which also removes it from
@@ -561,8 +555,7 @@ namespace BraviLor
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                MessageBox.Show(msg, "Error");
+                MessageBox.Show(ex.Message, "Error");
             }
             finally
             {
@@ -581,7 +574,6 @@ namespace BraviLor
             try
             {
                 var connectionString = "";
-                List<string> DatabaseList = new List<string>();
                 if (string.IsNullOrEmpty(_vm.ServerName) == true)
                 {
                     // With no server name, the builder's default data source is used. Integrated
@@ -719,7 +711,6 @@ namespace BraviLor
                 {
 
                     var dt = _vm.GetDirectories(item.Id);
-                    DataTable dtChildFolder = dt;
                     var root = dt.AsEnumerable().ToList();
                     var sublists = SplitToSublists(root);
                     if (root.Count() > 0)
@@ -799,8 +790,7 @@ namespace BraviLor
             }
             catch (Exception ex)
             {
-                var msg = ex.Message;
-                MessageBox.Show(msg, "Error");
+                MessageBox.Show(ex.Message, "Error");
                 treeListNode.IsExpandButtonVisible = DefaultBoolean.False;
             }
         }
@@ -995,7 +985,7 @@ namespace BraviLor
 
                 DataTable comDocuments = _vm.GetComDocumentsByFolderId(Convert.ToInt32(comFolder_1.ItemArray[0]));
 
-                var flg = await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
+                await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
 
                 // Same work as this method, but it takes a DataRow, so each deeper level recurses
                 // through CreateChildFolders1.
@@ -1053,7 +1043,7 @@ namespace BraviLor
 
                 DataTable comDocuments = _vm.GetComDocumentsByFolderId(Convert.ToInt32(comFolder_1.ItemArray[0]));
              
-                var flg = await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
+                await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
 
                 await CreateChildFolders1(comFolder_1, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
                 
@@ -1156,9 +1146,8 @@ namespace BraviLor
                                         f_path = Path.Combine(f_path, GetCleanFileName(fileName));
                                         f_idpath = Path.Combine(f_idpath, node.ItemArray[0]?.ToString() + extension);
 
-                                        System.IO.FileInfo File = new System.IO.FileInfo(f_path);
-                                        System.IO.Directory.CreateDirectory(File.DirectoryName);
-                                        File = null;
+                                        System.IO.FileInfo fileInfo = new System.IO.FileInfo(f_path);
+                                        System.IO.Directory.CreateDirectory(fileInfo.DirectoryName);
                                         // The page is encoded as UTF-8, which its template
                                         // declares, so names and notes keep every character.
                                         byte[] struModel = System.Text.Encoding.UTF8.GetBytes(htmlstring);
@@ -1250,12 +1239,11 @@ namespace BraviLor
                                         {
                                             try
                                             {
-                                                System.IO.FileInfo File = new System.IO.FileInfo(path);
+                                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(path);
                                                 // The task-attachment subfolder may not exist yet,
                                                 // so the parent directory is created before each
                                                 // write.
-                                                System.IO.Directory.CreateDirectory(File.DirectoryName);
-                                                File = null;
+                                                System.IO.Directory.CreateDirectory(fileInfo.DirectoryName);
                                                 byte[] struModel = (byte[])dr.ItemArray[0];
                                                 System.IO.File.WriteAllBytes(path, struModel);
 
