@@ -96,7 +96,7 @@ namespace BraviLor
         /// Filled once per extraction and searched by primary key in generateDocuments, so the
         /// table must have a primary key set.
         /// </summary>
-        private DataTable comDocumentClassess = null;
+        private DataTable comDocumentClasses = null;
         /// <summary>
         /// Documents that the current extraction could not write, each with its error. The
         /// completion message lists them.
@@ -485,7 +485,7 @@ namespace BraviLor
                 {
                     // Loaded before the dialog so generateDocuments can look up each document's
                     // class. It must not be null once export begins.
-                    comDocumentClassess =_vm.GetComDocumentClasses();
+                    comDocumentClasses =_vm.GetComDocumentClasses();
                     _failedDocuments.Clear();
                     var result = dialog.ShowDialog();
                     // A cancelled dialog leaves the ticked folders as they were.
@@ -540,10 +540,10 @@ namespace BraviLor
 
                     if (result == System.Windows.Forms.DialogResult.OK)
                     {
-                        var srt = _failedDocuments.Any()
+                        var answer = _failedDocuments.Any()
                             ? MessageBox.Show("Extraction completed with errors:\n" + string.Join("\n", _failedDocuments), "Data extration", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.OK)
                             : MessageBox.Show("Extraction completed successfully", "Data extration", MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.OK);
-                        if (srt == MessageBoxResult.OK) {
+                        if (answer == MessageBoxResult.OK) {
 
                             // Opens the chosen folder in Explorer only when the user confirms the
                             // completion message.
@@ -936,13 +936,13 @@ namespace BraviLor
         private async Task<bool> CreateChildFolders(MyFileSystemItem comFolder, string folderPath, string folderIdPath)
         {
             var comFolders = _vm.GetChildDirectories(comFolder.Id);
-            foreach (DataRow comFolder_1 in comFolders.Rows)
+            foreach (DataRow childFolder in comFolders.Rows)
             {
-                string folderName = (Convert.ToString(comFolder_1.ItemArray[2]).Length > 247) ? (Convert.ToString(comFolder_1.ItemArray[2]).Substring(0, 247)) : Convert.ToString(comFolder_1.ItemArray[2]);
+                string folderName = (Convert.ToString(childFolder.ItemArray[2]).Length > 247) ? (Convert.ToString(childFolder.ItemArray[2]).Substring(0, 247)) : Convert.ToString(childFolder.ItemArray[2]);
                 var fldrPath = folderPath + "\\" + GetCleanFileName(folderName);
                 List<string> fnParts = fldrPath.Split('\\').ToList();
                 List<string> fidParts = folderIdPath.Split('\\').ToList();
-                fidParts.Add(Convert.ToString(comFolder_1.ItemArray[0]));
+                fidParts.Add(Convert.ToString(childFolder.ItemArray[0]));
                 var idIdx = fidParts.Count() - 1;
                 var fnIdx = fnParts.Count() - 1;
                 // Shortens an over-long path, where length plus segment count exceeds 250. Name
@@ -983,13 +983,13 @@ namespace BraviLor
 
                 Directory.CreateDirectory(fldrPath);
 
-                DataTable comDocuments = _vm.GetComDocumentsByFolderId(Convert.ToInt32(comFolder_1.ItemArray[0]));
+                DataTable comDocuments = _vm.GetComDocumentsByFolderId(Convert.ToInt32(childFolder.ItemArray[0]));
 
-                await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
+                await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
 
                 // Same work as this method, but it takes a DataRow, so each deeper level recurses
                 // through CreateChildFolders1.
-                await CreateChildFolders1(comFolder_1, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
+                await CreateChildFolders1(childFolder, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
 
 
             }
@@ -1003,13 +1003,13 @@ namespace BraviLor
         private async Task<bool> CreateChildFolders1(DataRow comFolder, string folderPath, string folderIdPath)
         {
             var comFolders = _vm.GetChildDirectories(Convert.ToInt32(comFolder.ItemArray[0]));
-            foreach (DataRow comFolder_1 in comFolders.Rows)
+            foreach (DataRow childFolder in comFolders.Rows)
             {
-                string folderName = (Convert.ToString(comFolder_1.ItemArray[2]).Length > 247) ? (Convert.ToString(comFolder_1.ItemArray[2]).Substring(0, 247)) : Convert.ToString(comFolder_1.ItemArray[2]);
+                string folderName = (Convert.ToString(childFolder.ItemArray[2]).Length > 247) ? (Convert.ToString(childFolder.ItemArray[2]).Substring(0, 247)) : Convert.ToString(childFolder.ItemArray[2]);
                 var fldrPath = folderPath + "\\" + GetCleanFileName(folderName);
                 List<string> fnParts = fldrPath.Split('\\').ToList();
                 List<string> fidParts = folderIdPath.Split('\\').ToList();
-                fidParts.Add(Convert.ToString(comFolder_1.ItemArray[0]));
+                fidParts.Add(Convert.ToString(childFolder.ItemArray[0]));
                 var idIdx = fidParts.Count() - 1;
                 var fnIdx = fnParts.Count() - 1;
                 while (fldrPath.Length + fnParts.Count() > 250 && idIdx > -1)
@@ -1041,11 +1041,11 @@ namespace BraviLor
 
                 Directory.CreateDirectory(fldrPath);
 
-                DataTable comDocuments = _vm.GetComDocumentsByFolderId(Convert.ToInt32(comFolder_1.ItemArray[0]));
+                DataTable comDocuments = _vm.GetComDocumentsByFolderId(Convert.ToInt32(childFolder.ItemArray[0]));
              
-                await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
+                await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
 
-                await CreateChildFolders1(comFolder_1, fldrPath, folderIdPath + "\\" + Convert.ToInt32(comFolder_1.ItemArray[0]));
+                await CreateChildFolders1(childFolder, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
                 
 
             }
@@ -1083,16 +1083,16 @@ namespace BraviLor
                                 }
                                 try
                                 {
-                                    // Set for each row because f_path and f_idpath are changed
+                                    // Set for each row because filePath and fileIdPath are changed
                                     // below for task folders and shortening, and each document
                                     // must start again from the folder.
-                                    var f_path = fldrPath;
-                                    var f_idpath = folderIdPath;
+                                    var filePath = fldrPath;
+                                    var fileIdPath = folderIdPath;
                                     string extension = Path.GetExtension(Convert.ToString(node.ItemArray[2]));
                                     // Names longer than 247 characters are cut to 244 and the
                                     // extension is added again, which keeps the type of the file.
                                     string fileName = (Convert.ToString(node.ItemArray[2]).Length > 247) ? (Convert.ToString(node.ItemArray[2]).Substring(0, 244) + extension) : Convert.ToString(node.ItemArray[2]);
-                                    var fpath = Path.Combine(f_path, GetCleanFileName(fileName));
+                                    var fpath = Path.Combine(filePath, GetCleanFileName(fileName));
                                     // On a name clash, one character is dropped from the end of
                                     // the name stem per try. Once the name is 5 characters or
                                     // fewer, the document id plus extension is used, and kept even
@@ -1108,12 +1108,12 @@ namespace BraviLor
                                             {
                                                 fileName = Convert.ToString(node.ItemArray[0]) + extension;
                                             }
-                                            fpath = Path.Combine(f_path, GetCleanFileName(fileName));
+                                            fpath = Path.Combine(filePath, GetCleanFileName(fileName));
                                         } while (File.Exists(fpath) && fileName != Convert.ToString(node.ItemArray[0]) + extension);
                                     }
 
-                                    long datacomdocumentclassid = Convert.ToInt64(node.ItemArray[4]);
-                                    DataRow drc = comDocumentClassess.Rows.Find(datacomdocumentclassid);
+                                    long documentClassId = Convert.ToInt64(node.ItemArray[4]);
+                                    DataRow documentClass = comDocumentClasses.Rows.Find(documentClassId);
                                     string htmlstring = "";
                                     // A document with a value in column 5 belongs to a task. It is
                                     // written into a "T<taskId> - <task name>" folder beside the
@@ -1121,16 +1121,16 @@ namespace BraviLor
                                     // table.
                                     if (!node.IsNull(5))
                                     {
-                                        var drt = node.Table.Rows.Find(node.ItemArray[5]);
-                                        var taskfileName = (Convert.ToString(drt.ItemArray[2]).Length > 247) ? (Convert.ToString(drt.ItemArray[2]).Substring(0, 244) + extension) : Convert.ToString(drt.ItemArray[2]);
-                                        System.IO.FileInfo Tfile = new System.IO.FileInfo(GetCleanFileName(taskfileName));
-                                        taskfileName = taskfileName.Substring(0, taskfileName.Length - Tfile.Extension.Length);
-                                        f_path = Path.Combine(f_path, "T" + node.ItemArray[5]?.ToString() + " - " + GetCleanFileName(taskfileName), GetCleanFileName(fileName));
-                                        f_idpath = Path.Combine(f_idpath, "T" + node.ItemArray[5]?.ToString(), node.ItemArray[0]?.ToString() + extension);
+                                        var taskRow = node.Table.Rows.Find(node.ItemArray[5]);
+                                        var taskFileName = (Convert.ToString(taskRow.ItemArray[2]).Length > 247) ? (Convert.ToString(taskRow.ItemArray[2]).Substring(0, 244) + extension) : Convert.ToString(taskRow.ItemArray[2]);
+                                        System.IO.FileInfo taskFile = new System.IO.FileInfo(GetCleanFileName(taskFileName));
+                                        taskFileName = taskFileName.Substring(0, taskFileName.Length - taskFile.Extension.Length);
+                                        filePath = Path.Combine(filePath, "T" + node.ItemArray[5]?.ToString() + " - " + GetCleanFileName(taskFileName), GetCleanFileName(fileName));
+                                        fileIdPath = Path.Combine(fileIdPath, "T" + node.ItemArray[5]?.ToString(), node.ItemArray[0]?.ToString() + extension);
 
 
                                     }
-                                    else if (Convert.ToInt64(drc["ActionOnModification"]) == 3)
+                                    else if (Convert.ToInt64(documentClass["ActionOnModification"]) == 3)
                                     {
                                         var tskHtml = _vm.getTaskHTML();
                                         DataTable comDocument = _vm.getDocumentInformation(Convert.ToInt32(node.ItemArray[0]));
@@ -1143,15 +1143,15 @@ namespace BraviLor
                                         DataTable comTaskParticipants = _vm.getTaskparticipants(Convert.ToInt32(node.ItemArray[0]));
 
                                         htmlstring = prepareHTMl(tskHtml, comDocument, objectState, comTaskParticipants, dv);
-                                        f_path = Path.Combine(f_path, GetCleanFileName(fileName));
-                                        f_idpath = Path.Combine(f_idpath, node.ItemArray[0]?.ToString() + extension);
+                                        filePath = Path.Combine(filePath, GetCleanFileName(fileName));
+                                        fileIdPath = Path.Combine(fileIdPath, node.ItemArray[0]?.ToString() + extension);
 
-                                        System.IO.FileInfo fileInfo = new System.IO.FileInfo(f_path);
+                                        System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);
                                         System.IO.Directory.CreateDirectory(fileInfo.DirectoryName);
                                         // The page is encoded as UTF-8, which its template
                                         // declares, so names and notes keep every character.
-                                        byte[] struModel = System.Text.Encoding.UTF8.GetBytes(htmlstring);
-                                        System.IO.File.WriteAllBytes(f_path, struModel);
+                                        byte[] fileBytes = System.Text.Encoding.UTF8.GetBytes(htmlstring);
+                                        System.IO.File.WriteAllBytes(filePath, fileBytes);
 
 
                                         DataTable docdates = _vm.GetDocumentCreationAndModificationDate(Convert.ToInt32(node.ItemArray[0]));
@@ -1166,13 +1166,13 @@ namespace BraviLor
                                                 if (i == 0)
                                                 {
                                                     var Dt = docdates.Rows[i][1];
-                                                    System.IO.File.SetCreationTime(f_path, Convert.ToDateTime(Dt.ToString()));
+                                                    System.IO.File.SetCreationTime(filePath, Convert.ToDateTime(Dt.ToString()));
                                                 }
                                                 else if (i == 1)
                                                 {
                                                     var Dt = docdates.Rows[i][1];
-                                                    System.IO.File.SetLastWriteTime(f_path, Convert.ToDateTime(Dt.ToString()));
-                                                    System.IO.File.SetLastAccessTime(f_path, Convert.ToDateTime(Dt.ToString()));
+                                                    System.IO.File.SetLastWriteTime(filePath, Convert.ToDateTime(Dt.ToString()));
+                                                    System.IO.File.SetLastAccessTime(filePath, Convert.ToDateTime(Dt.ToString()));
                                                 }
                                             }
                                         }
@@ -1182,20 +1182,20 @@ namespace BraviLor
                                     }
                                     else
                                     {
-                                        f_path = Path.Combine(f_path, GetCleanFileName(fileName));
-                                        f_idpath = Path.Combine(f_idpath, node.ItemArray[0]?.ToString() + extension);
+                                        filePath = Path.Combine(filePath, GetCleanFileName(fileName));
+                                        fileIdPath = Path.Combine(fileIdPath, node.ItemArray[0]?.ToString() + extension);
 
                                     }
 
-                                    List<string> fnParts = f_path.Split('\\').ToList();
-                                    List<string> fidParts = f_idpath.Split('\\').ToList();
+                                    List<string> fnParts = filePath.Split('\\').ToList();
+                                    List<string> fidParts = fileIdPath.Split('\\').ToList();
                                     var idIdx = fidParts.Count() - 1;
                                     var fnIdx = fnParts.Count() - 1;
                                     // Same shortening as for folders, also counting the file name.
                                     // The last segment is the file itself, which is renamed only
                                     // in the path, since nothing exists there yet. Only the
                                     // directory segments above it are moved on disk.
-                                    while (f_path.Length + fnParts.Count() > 250 && idIdx > -1)
+                                    while (filePath.Length + fnParts.Count() > 250 && idIdx > -1)
                                     {
                                         string oldPath = fnParts[0];
                                         for (int i = 1; i < fnIdx; i++)
@@ -1219,16 +1219,15 @@ namespace BraviLor
                                             }
                                         }
                                         idIdx--; fnIdx--;
-                                        f_path = Path.Combine(fnParts.ToArray());
-                                        int idx = f_path.IndexOf(':');
-                                        if (f_path[idx + 1] != '\\')
+                                        filePath = Path.Combine(fnParts.ToArray());
+                                        int idx = filePath.IndexOf(':');
+                                        if (filePath[idx + 1] != '\\')
                                         {
-                                            f_path = f_path.Replace(":", ":\\");
+                                            filePath = filePath.Replace(":", ":\\");
                                         }
                                     }
 
 
-                                    string path = f_path;
                                     // Each returned version row overwrites the same path, so the
                                     // row that comes last is what stays on disk. Dates are set
                                     // again after every write.
@@ -1239,13 +1238,13 @@ namespace BraviLor
                                         {
                                             try
                                             {
-                                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(path);
+                                                System.IO.FileInfo fileInfo = new System.IO.FileInfo(filePath);
                                                 // The task-attachment subfolder may not exist yet,
                                                 // so the parent directory is created before each
                                                 // write.
                                                 System.IO.Directory.CreateDirectory(fileInfo.DirectoryName);
-                                                byte[] struModel = (byte[])dr.ItemArray[0];
-                                                System.IO.File.WriteAllBytes(path, struModel);
+                                                byte[] fileBytes = (byte[])dr.ItemArray[0];
+                                                System.IO.File.WriteAllBytes(filePath, fileBytes);
 
                                                 DataTable docdates = _vm.GetDocumentCreationAndModificationDate(Convert.ToInt32(node.ItemArray[0]));
                                                 if (docdates != null && docdates.Rows.Count > 0)
@@ -1255,13 +1254,13 @@ namespace BraviLor
                                                         if (i == 0)
                                                         {
                                                             var Dt = docdates.Rows[i][1];
-                                                            System.IO.File.SetCreationTime(path, Convert.ToDateTime(Dt.ToString()));
+                                                            System.IO.File.SetCreationTime(filePath, Convert.ToDateTime(Dt.ToString()));
                                                         }
                                                         else if (i == 1)
                                                         {
                                                             var Dt = docdates.Rows[i][1];
-                                                            System.IO.File.SetLastWriteTime(path, Convert.ToDateTime(Dt.ToString()));
-                                                            System.IO.File.SetLastAccessTime(path, Convert.ToDateTime(Dt.ToString()));
+                                                            System.IO.File.SetLastWriteTime(filePath, Convert.ToDateTime(Dt.ToString()));
+                                                            System.IO.File.SetLastAccessTime(filePath, Convert.ToDateTime(Dt.ToString()));
                                                         }
                                                     }
                                                 }
@@ -1317,8 +1316,8 @@ namespace BraviLor
                         {
                             try
                             {
-                                byte[] struModel = (byte[])dr.ItemArray[0];
-                                System.IO.File.WriteAllBytes(path, struModel);
+                                byte[] fileBytes = (byte[])dr.ItemArray[0];
+                                System.IO.File.WriteAllBytes(path, fileBytes);
 
                                 DataTable docdates = _vm.GetDocumentCreationAndModificationDate(Convert.ToInt32(comDocument.ItemArray[0]));
                                 if (docdates != null && docdates.Rows.Count > 0)
@@ -1438,50 +1437,50 @@ namespace BraviLor
             taskHtml = taskHtml.Replace("@Tag-AddMeParticipant@", "");
             taskHtml = taskHtml.Replace("@Tag-AddNote@", "");
             taskHtml = taskHtml.Replace("@Tag-TaskStatusLink@", "");
-            var taskPartiapnts = "";
+            var participantsHtml = "";
             foreach (DataRow drr in comTaskParticipants.Rows)
             {
-                var taskPartiapntshtml = _vm.taskParticipantHtml();
+                var participantHtml = _vm.taskParticipantHtml();
 
-                taskPartiapntshtml = taskPartiapntshtml.Replace("@Tag-TaskParticipantName@", drr["userName"].ToString());
+                participantHtml = participantHtml.Replace("@Tag-TaskParticipantName@", drr["userName"].ToString());
                 // Status is cast straight to TaskStatusEnum. The column must hold an int, or the
                 // unbox throws.
-                taskPartiapntshtml = taskPartiapntshtml.Replace("@Tag-TaskParticipandStatus@", ((TaskStatusEnum)drr["Status"]).ToString());
+                participantHtml = participantHtml.Replace("@Tag-TaskParticipandStatus@", ((TaskStatusEnum)drr["Status"]).ToString());
 
 
                 // In a task that is not live, and for owners and supervisors, the close-task slot
                 // is left empty. Other participants get their status name there.
                 if (objectState != "1")
                 {
-                    taskPartiapntshtml = taskPartiapntshtml.Replace("@Tag-TaskParticipandCloseTask@", "");
-                    taskPartiapnts += taskPartiapntshtml;
+                    participantHtml = participantHtml.Replace("@Tag-TaskParticipandCloseTask@", "");
+                    participantsHtml += participantHtml;
                 }
                 else
                 {
                     if (Convert.ToBoolean(drr["IsOwner"]) || Convert.ToBoolean(drr["IsSupervisor"]))
                     {
-                        taskPartiapntshtml = taskPartiapntshtml.Replace("@Tag-TaskParticipandCloseTask@", "");
-                        taskPartiapnts += taskPartiapntshtml;
+                        participantHtml = participantHtml.Replace("@Tag-TaskParticipandCloseTask@", "");
+                        participantsHtml += participantHtml;
                     }
                     else
                     {
 
-                        TaskStatusEnum TaskStatus;
+                        TaskStatusEnum taskStatus;
 
-                        Enum.TryParse<TaskStatusEnum>(Convert.ToString(drr["Status"]), out TaskStatus);
+                        Enum.TryParse<TaskStatusEnum>(Convert.ToString(drr["Status"]), out taskStatus);
                         if (Convert.ToInt32(drr["Status"]) == 3 || Convert.ToInt32(drr["Status"]) == 2)
                         {
-                            taskPartiapntshtml = taskPartiapntshtml.Replace("@Tag-TaskParticipandCloseTask@", TaskStatus.ToString());
+                            participantHtml = participantHtml.Replace("@Tag-TaskParticipandCloseTask@", taskStatus.ToString());
                         }
                         else
                         {
-                            taskPartiapntshtml = taskPartiapntshtml.Replace("@Tag-TaskParticipandCloseTask@", TaskStatus.ToString());
+                            participantHtml = participantHtml.Replace("@Tag-TaskParticipandCloseTask@", taskStatus.ToString());
                         }
-                        taskPartiapnts += taskPartiapntshtml;
+                        participantsHtml += participantHtml;
                     }
                 }
             }
-            taskHtml = taskHtml.Replace("@Tag-TaskParticipants@", taskPartiapnts);
+            taskHtml = taskHtml.Replace("@Tag-TaskParticipants@", participantsHtml);
 
 
             // Notes, their attached files and memos are fetched by the id of the task document.
@@ -1494,29 +1493,29 @@ namespace BraviLor
             foreach (DataRow drr in comTaskNotes.Rows)
             {
                 tNoteQty += 1;
-                var taskNoteHtml_1 = "";
+                var taskNoteFilesHtml = "";
                 var comTaskNoteFiles = _vm.getTaskNotesDocument(Convert.ToInt32(comDocument.Rows[0]["Id"]), Convert.ToInt32(drr["Id"]));
                 foreach (DataRow drnoteFiles in comTaskNoteFiles.Rows)
                 {
                     var taskNoteFileHtml = _vm.taskNoteFileHtml();
                     taskNoteFileHtml = taskNoteFileHtml.Replace("@Tag-DocumentId@", "#DocumentId-" + drnoteFiles["ComDocumentId"]?.ToString());
                     taskNoteFileHtml = taskNoteFileHtml.Replace("@Tag-TaskNoteFileName@", drnoteFiles["Name"].ToString());
-                    taskNoteHtml_1 += taskNoteFileHtml;
+                    taskNoteFilesHtml += taskNoteFileHtml;
                 }
-                var taskNoteMemosHtml_1 = "";
+                var taskNoteMemosHtml = "";
                 var comTaskNoteMemos = _vm.getTaskNotesMemos(Convert.ToInt32(comDocument.Rows[0]["Id"]), Convert.ToInt32(drr["Id"]));
                 foreach (DataRow dr in comTaskNoteMemos.Rows)
                 {
-                    var memos_1 = _vm.taskNoteMemoHtml();
-                    var memos = dr["MemoText"]?.ToString() + "<br />&nbsp;&nbsp;&nbsp;-&nbsp;<i>" + dr["UserName"].ToString() + "&nbsp;" + dr["CreatedDateTime"]?.ToString() + "</i><br />";
+                    var memoHtml = _vm.taskNoteMemoHtml();
+                    var memo = dr["MemoText"]?.ToString() + "<br />&nbsp;&nbsp;&nbsp;-&nbsp;<i>" + dr["UserName"].ToString() + "&nbsp;" + dr["CreatedDateTime"]?.ToString() + "</i><br />";
                     // Line breaks in memo text become <br /> so they survive in the HTML page.
-                    memos_1 = memos_1.Replace("@Tag-TaskNoteMemo@", memos.Replace("\r\n", "<br />"));
-                    taskNoteMemosHtml_1 += memos_1;
+                    memoHtml = memoHtml.Replace("@Tag-TaskNoteMemo@", memo.Replace("\r\n", "<br />"));
+                    taskNoteMemosHtml += memoHtml;
                 }
 
                 var  taskNoteHtml = _vm.taskNoteHtml();
-                taskNoteHtml = taskNoteHtml.Replace("@Tag-TaskNoteFiles@", taskNoteHtml_1);
-                taskNoteHtml = taskNoteHtml.Replace("@Tag-TaskNoteMemos@", taskNoteMemosHtml_1);
+                taskNoteHtml = taskNoteHtml.Replace("@Tag-TaskNoteFiles@", taskNoteFilesHtml);
+                taskNoteHtml = taskNoteHtml.Replace("@Tag-TaskNoteMemos@", taskNoteMemosHtml);
                 taskNotes += taskNoteHtml;
                 // Notes are separated by <hr />, which is never added after the last one. Any
                 // leftover add-memo markers are removed from the text built so far.
@@ -1577,8 +1576,8 @@ namespace BraviLor
             if (comFolder.Rows.Count == 0)
                 return;
 
-            List<string> uiObjectuis = IdPath.Substring(0, IdPath.Length - 1).Split('\\').ToList();
-            List<long> ids = uiObjectuis.Select(long.Parse).ToList();
+            List<string> idParts = IdPath.Substring(0, IdPath.Length - 1).Split('\\').ToList();
+            List<long> ids = idParts.Select(long.Parse).ToList();
             TreeListNode tmp = null;
             foreach (var id in ids)
             {
@@ -1591,7 +1590,7 @@ namespace BraviLor
                 {
                     var res1 = _vm.GetFolder(id, "", "");
                     DataView res = res1.DefaultView;
-                    MyFileSystemItem Fs = new MyFileSystemItem(Convert.ToInt32(res.ToTable().Rows[0]["Id"].ToString()), null, Convert.ToInt64(res.ToTable().Rows[0]["ComIconId"].ToString()), null, res.ToTable().Rows[0]["Name"].ToString(), Convert.ToInt32(res.ToTable().Rows[0]["FolderKind"].ToString()), Convert.ToInt32(res.ToTable().Rows[0]["ObjectState"].ToString()), false, Convert.ToInt32(res.ToTable().Rows[0]["ParentFolderId"].ToString()));
+                    MyFileSystemItem folderItem = new MyFileSystemItem(Convert.ToInt32(res.ToTable().Rows[0]["Id"].ToString()), null, Convert.ToInt64(res.ToTable().Rows[0]["ComIconId"].ToString()), null, res.ToTable().Rows[0]["Name"].ToString(), Convert.ToInt32(res.ToTable().Rows[0]["FolderKind"].ToString()), Convert.ToInt32(res.ToTable().Rows[0]["ObjectState"].ToString()), false, Convert.ToInt32(res.ToTable().Rows[0]["ParentFolderId"].ToString()));
                    
                    
                     ImageSource image;
@@ -1606,7 +1605,7 @@ namespace BraviLor
                     
                     TreeListNode node = new TreeListNode
                     {
-                        Content = Fs,
+                        Content = folderItem,
                         Image = image,
                         IsCheckBoxEnabled = false
                     };
@@ -1651,7 +1650,7 @@ namespace BraviLor
             try
             {
                 long rootId = 1;
-                var focWhat = "organiseit";
+                var focusedNamePath = "organiseit";
                 if (TreeListView.Nodes.Count == 0) return;
                 var current = TreeListView.Nodes[0];
 
@@ -1663,9 +1662,9 @@ namespace BraviLor
                         rootId = 1;
                     else
                     {
-                        var ffsItem = focusedRoot.Content as MyFileSystemItem;
-                        rootId = ffsItem.Id;
-                        focWhat = GetNamePath(focusedRoot);
+                        var focusedItem = focusedRoot.Content as MyFileSystemItem;
+                        rootId = focusedItem.Id;
+                        focusedNamePath = GetNamePath(focusedRoot);
                     }
                     current = RootNode(nodes[0]);
                 }
@@ -1678,7 +1677,7 @@ namespace BraviLor
                 if (searchStr != _lastSearchString)
                 {
                     _lastSearchString = searchStr;
-                    _startNamePath = focWhat;
+                    _startNamePath = focusedNamePath;
                     _loopStarted = false;
                 }
                 var comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, _vm.ConsolidatedObjectState, doFullMatch, "", "");
