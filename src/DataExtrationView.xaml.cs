@@ -930,7 +930,7 @@ namespace BraviLor
 
         /// <summary>
         /// Creates each child folder of comFolder below folderPath, writes its documents, then
-        /// recurses through CreateChildFolders1. folderIdPath is extended in step with the name
+        /// recurses through the DataRow overload. folderIdPath is extended in step with the name
         /// path.
         /// </summary>
         private async Task<bool> CreateChildFolders(MyFileSystemItem comFolder, string folderPath, string folderIdPath)
@@ -988,8 +988,8 @@ namespace BraviLor
                 await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
 
                 // Same work as this method, but it takes a DataRow, so each deeper level recurses
-                // through CreateChildFolders1.
-                await CreateChildFolders1(childFolder, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
+                // through the DataRow overload.
+                await CreateChildFolders(childFolder, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
 
 
             }
@@ -997,10 +997,10 @@ namespace BraviLor
         }
 
         /// <summary>
-        /// Row-based copy of CreateChildFolders. Recursion ends at a folder for which
+        /// Row-based copy of the MyFileSystemItem overload. Recursion ends at a folder for which
         /// GetChildDirectories returns no rows.
         /// </summary>
-        private async Task<bool> CreateChildFolders1(DataRow comFolder, string folderPath, string folderIdPath)
+        private async Task<bool> CreateChildFolders(DataRow comFolder, string folderPath, string folderIdPath)
         {
             var comFolders = _vm.GetChildDirectories(Convert.ToInt32(comFolder.ItemArray[0]));
             foreach (DataRow childFolder in comFolders.Rows)
@@ -1045,7 +1045,7 @@ namespace BraviLor
              
                 await generateDocuments(comDocuments, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
 
-                await CreateChildFolders1(childFolder, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
+                await CreateChildFolders(childFolder, fldrPath, folderIdPath + "\\" + Convert.ToInt32(childFolder.ItemArray[0]));
                 
 
             }
@@ -1690,9 +1690,6 @@ namespace BraviLor
                         {
                             rootId = 1;
                             comFolders = _vm.QuickFindComFolder(_vm.CompanyId, rootId, searchStr, _vm.ConsolidatedObjectState, doFullMatch, "", "");
-                            // Column names differ in letter case here ("IdPath", "Idpath").
-                            // DataRow lookup by name ignores case when no other column differs
-                            // just by case, so both find IdPath.
                             DataView res = comFolders?.DefaultView;
                             if (comFolders != null)
                             {
@@ -1757,7 +1754,7 @@ namespace BraviLor
                         }
                         else
                         {
-                            PopulateQuickFindHierarcy(current, comFolders, res.ToTable().Rows[0]["Idpath"].ToString());
+                            PopulateQuickFindHierarcy(current, comFolders, res.ToTable().Rows[0]["IdPath"].ToString());
                         }
                     }
                 }
