@@ -1468,7 +1468,7 @@ namespace BraviLor
                         TaskStatusEnum taskStatus;
 
                         Enum.TryParse<TaskStatusEnum>(Convert.ToString(drr["Status"]), out taskStatus);
-                        if (Convert.ToInt32(drr["Status"]) == 3 || Convert.ToInt32(drr["Status"]) == 2)
+                        if (Convert.ToInt32(drr["Status"]) == (int)TaskStatusEnum.Aborted || Convert.ToInt32(drr["Status"]) == (int)TaskStatusEnum.Completed)
                         {
                             participantHtml = participantHtml.Replace("@Tag-TaskParticipandCloseTask@", taskStatus.ToString());
                         }
