@@ -574,7 +574,7 @@ namespace BraviLor
             try
             {
                 var connectionString = "";
-                if (string.IsNullOrEmpty(_vm.ServerName) == true)
+                if (string.IsNullOrEmpty(_vm.ServerName))
                 {
                     // With no server name, the builder's default data source is used. Integrated
                     // security stays at its default of false.
@@ -924,8 +924,7 @@ namespace BraviLor
         //stack overflow:  characters not allowed in windows file names
         public static string GetCleanFileName(string fileName)
         {
-            string clean = Path.GetInvalidFileNameChars().Aggregate(fileName, (current, c) => current.Replace(c.ToString(), string.Empty));
-            return clean;
+            return Path.GetInvalidFileNameChars().Aggregate(fileName, (current, c) => current.Replace(c.ToString(), string.Empty));
         }
 
         /// <summary>
